@@ -1,5 +1,6 @@
 using UnityEngine;
 using GoogleMobileAds.Api;
+using ChartboostSDK;
 
 
 public class AdManager {
@@ -51,7 +52,14 @@ public class AdManager {
     public static bool Islaunched = false;
     public static void RequestAdmobBanner()
     {
-        
+        bannerView = new BannerView(AdMob_BannerAd, AdSize.Banner, AdPosition.Bottom);
+        AdManager handlers = new AdManager();
+        bannerView.OnAdLoaded += handlers.HandleAdLoaded;
+        bannerView.OnAdFailedToLoad += handlers.HandleAdFailedToLoad;
+        bannerView.OnAdOpening += handlers.HandleAdOpened;
+        bannerView.OnAdClosed += handlers.HandleAdClosed;
+        bannerView.OnAdLeavingApplication += handlers.HandleAdLeftApplication;
+        bannerView.LoadAd(new AdRequest.Builder().Build());
     }
     public static void ShowAdmobBanner()
     {
@@ -144,9 +152,13 @@ public class AdManager {
     #region Chartboost
     public static void cacheChartBoost()
     {
+        if (!PreferenceManager.AdsRemoved)
+            Chartboost.cacheInterstitial(CBLocation.Default);
     }
     public static void showChartBoost()
     {
+        if (!PreferenceManager.AdsRemoved)
+            Chartboost.showInterstitial(CBLocation.Default);
     }
     #endregion 
     #region Admob
@@ -156,6 +168,8 @@ public class AdManager {
         {
             try
             {
+                if (bannerView == null)
+                    RequestAdmobBanner();
             }
             catch
             {
@@ -168,6 +182,7 @@ public class AdManager {
         {
             try
             {
+                ShowAdmobBanner();
             }
             catch
             {
@@ -178,6 +193,7 @@ public class AdManager {
 	{
         try
         {
+            HideAdmobBanner();
             Debug.Log("Banner is now Hide");
         }
         catch
