@@ -137,6 +137,9 @@ public class HudScript : MonoBehaviour {
 	
 	public void updateHUD()
 	{
+		Methods.UpdateText(txtLvl,Constants.Selected_Level.ToString());
+		Methods.UpdateText(txtCoin,PreferenceManager.getPlayerCoins().ToString());
+		Methods.UpdateText(txtEnemyCount,GameObject.FindGameObjectsWithTag(Constants.TANK3D_TAG_ENEMY).Length.ToString());
 	}
 	
 	public void OnPausePressed()
@@ -294,6 +297,7 @@ public class HudScript : MonoBehaviour {
 
 		MissionScreen.MoveToPostion(1,false,0);
 		hudItems.SetActive(true);
+		updateHUD();
 		StartCoroutine(TimerProgress());
 		StartCoroutine(startTimer());
 		
