@@ -32,7 +32,7 @@ public class HudScript : MonoBehaviour {
 	/// </summary>
 	private bool levelOver=false;
 	private float currentPower;
-	private GameObject fireButtons;
+	public GameObject fireButtons;
 
 	public GameObject levelFailComplete;
 	public GameObject hudItems,gameItems,pausePanel;
@@ -72,25 +72,21 @@ public class HudScript : MonoBehaviour {
 	public void onHealthPicked(int val)
 	{
 		HealthController temp =GameObject.FindGameObjectWithTag(Constants.TANK3D_TAG_PLAYER).GetComponent<HealthController>();
-		// A dead player is not healed. The check is only below the cap, so one pickup can
-		// overshoot TotalHealth.
+		// A dead player is not healed, and health stops at TotalHealth.
 		if(temp.health!=0)
 		{
 			if(temp.health<temp.TotalHealth)
-				temp.health+=val;
+				temp.health=Mathf.Min(temp.health+val,temp.TotalHealth);
 		}
-		// If health and TotalHealth are ints this divides as integers and yields 0 or 1, never a
-		// fraction.
 		updateHealthBar(temp.health/temp.TotalHealth);
 	}
 	
 	public void onTimePicked(int val)
 	{
 		TimeToComplete_Timer += val;
-		// Rescales the bar to the new remaining seconds; the bar keeps its current fill, so it now
-		// drains that fill over the remaining time instead of reaching zero exactly with the
-		// clock.
-		rate=1f/(TimeToComplete_Timer*1f);
+		// The bar drains its current fill over the new remaining seconds, so it reaches zero with
+		// the clock.
+		rate=i_timerBar/(TimeToComplete_Timer*1f);
 	}
 	
 	public void onPlayerHit(float health,float MaxHealth)
@@ -115,7 +111,9 @@ public class HudScript : MonoBehaviour {
 			TimeToComplete_Timer--;
 			yield return new WaitForSeconds(1f);
 		}
-		gameOver();
+		// Once the level is over, the countdown ends no game.
+		if(!levelOver)
+			gameOver();
 	}
 
 	

@@ -336,9 +336,8 @@ public class MainMenu : MonoBehaviour {
         }
         else
         {
-            // This checks cash, not coins, before opening the in-app panel. With 10 or more cash,
-            // nothing happens.
-            if (PreferenceManager.getPlayerCash() < 10)
+            // Without 10 coins the in-app panel opens.
+            if (PreferenceManager.getPlayerCoins() < 10)
             {
                 StorePrefab.GetComponent<NewStoreScript>().ShowInAppPanel(true);
                 OnEnergyRefillCanceled();
