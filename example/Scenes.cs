@@ -25,8 +25,11 @@ public static class Scenes
         Child("DoorTrigger", menu.player).AddComponent<EnterExitDoor>();
 
         menu.StorePrefab = new GameObject("Store");
-        menu.StorePrefab.AddComponent<NewStoreScript>().items = Texts("Item", 4);
+        NewStoreScript store = menu.StorePrefab.AddComponent<NewStoreScript>();
+        store.items = Texts("Item", 4);
+        Wire(store);
         menu.StoreScreen = new GameObject("StoreScreen");
+        menu.StoreScreen.transform.rotation = Quaternion.Euler(0, 0, -180);
         Child("StoreScroll", menu.StoreScreen).AddComponent<tk2dUIScrollableArea>();
 
         menu.levels = new GameObject("Levels").AddComponent<LevelButtonsInitializer>();
