@@ -31,10 +31,14 @@ while (!Engine.HasQuit && (line = Console.ReadLine()) != null)
                 Console.WriteLine("  " + go.name + (text != null ? " \"" + text.text + "\"" : "") + " " + go.transform.localPosition);
             }
         }
-        else if (GameObject.Find(words[0]) == null)
-            Debug.LogError("No active object named " + words[0]);
         else
-            GameObject.Find(words[0]).SendMessage(words[1], words.Length > 2 ? Value(words[2]) : null);
+        {
+            GameObject target = GameObject.Find(words[0]);
+            if (target == null)
+                Debug.LogError("No active object named " + words[0]);
+            else
+                target.SendMessage(words[1], words.Length > 2 ? Value(words[2]) : null);
+        }
     }
     catch (Exception e)
     {

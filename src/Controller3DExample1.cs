@@ -4,12 +4,11 @@ using UnityEngine;
 public class Controller3DExample1 : MonoBehaviour
 {
     public Vector3 outside, inside;
-    public float walkTime = 1;
     bool isInside;
 
     public void togglePosition()
     {
         isInside = !isInside;
-        LeanTween.moveLocal(gameObject, isInside ? inside : outside, walkTime);
+        LeanTween.moveLocal(gameObject, isInside ? inside : outside, 1);
     }
 }
