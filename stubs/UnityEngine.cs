@@ -67,10 +67,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object obj)
         {
-            Transform t = (obj as GameObject ?? ((Component)obj).gameObject).transform;
-            while (t.parent != null)
-                t = t.parent;
-            t.gameObject.kept = true;
+            (obj as GameObject ?? ((Component)obj).gameObject).transform.root.gameObject.kept = true;
         }
     }
 
@@ -225,6 +222,11 @@ namespace UnityEngine
                 else if (!gameObject.destroyed)
                     Engine.roots.Add(gameObject);
             }
+        }
+
+        public Transform root
+        {
+            get { return parent == null ? this : parent.root; }
         }
 
         public void Rotate(Vector3 axis, float angle) { rotation.eulerAngles = rotation.eulerAngles + axis * angle; }
@@ -468,10 +470,7 @@ namespace UnityEngine
 
         internal static void Sync(GameObject go)
         {
-            Transform root = go.transform;
-            while (root.parent != null)
-                root = root.parent;
-            bool inScene = roots.Contains(root.gameObject);
+            bool inScene = roots.Contains(go.transform.root.gameObject);
             foreach (GameObject each in Hierarchy(go))
                 foreach (MonoBehaviour script in each.components.OfType<MonoBehaviour>())
                     script.Sync(inScene && each.activeInHierarchy && script.enabled);
