@@ -150,6 +150,7 @@ public class HudScript : MonoBehaviour {
 	{	
 		hudItems.SetActive(true);
 		pausePanel.SetActive(false);
+		fireButtons.SetActive(true);
 		Methods.resumeGame();
 	}
 	public void OnMenuPressed()
@@ -390,6 +391,7 @@ public class HudScript : MonoBehaviour {
 
 	private void RateUsYES(){ // method called when answer yes in rate us popup
 		PreferenceManager.HasRatedUs = true;
+		RateUs.MoveToPostion(1,false,0f);
 		Application.OpenURL ("https://play.google.com/store/apps/details?id=com.EvdeVik.Tank3DRevolution");
 	}
 	

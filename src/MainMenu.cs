@@ -261,6 +261,7 @@ public class MainMenu : MonoBehaviour {
         isIAPView = true;
         IAPScreen.MoveToPostion(0, false, 0, delegate
         {
+            SetIgnoreInput(false);
             IAPScreen.SendMessage("onGetCash");
         });
         AdManager.ShowPHContent("iap_open");
@@ -347,6 +348,7 @@ public class MainMenu : MonoBehaviour {
 
     void OnEnergyRefillCanceled()
     {
+        isEnergyView = false;
         Energy.MoveToPostion(1);
     }
 
@@ -381,6 +383,7 @@ public class MainMenu : MonoBehaviour {
         // Choosing YES or NO stops future prompts. LATER only closes the panel, so the prompt can
         // appear at the next qualifying level.
         PreferenceManager.HasRatedUs = true;
+        RateUs.MoveToPostion(1);
         SetIgnoreInput(false);
         Application.OpenURL("market://details?id=com.example.game");
     }

@@ -183,6 +183,9 @@ public class MenuTests : GameTest
         Engine.Run(1);
         Assert.NotNull(GameObject.Find("cashPacks"));
         Assert.Null(GameObject.Find("coinPacks"));
+        Tap("MainMenu", "OnBackButtonPressed");
+        Engine.Run(1);
+        Assert.False(Shown("IAPScreen"));
     }
 
     [Fact]

@@ -82,6 +82,8 @@ public class MissionTests : GameTest
         hud.onPlayerHit(0, 100);
         Assert.True(hud.getLevelOver());
         Assert.True(Constants.isGameOver);
+        Engine.Run(80);
+        Assert.Equal(1, Logged("Fail"));
     }
 
     [Fact]
