@@ -4,7 +4,7 @@ using States = MoPubAndroidManager.INTERSTITIAL_STATES;
 public class AdTests : GameTest
 {
     [Fact]
-    public void A1_MopubRotationByPlayCount()
+    public void MopubRotationByPlayCount()
     {
         AdManager.RequestMopub();
         Assert.Equal(0, Logged("MoPub interstitial requested"));
@@ -37,7 +37,7 @@ public class AdTests : GameTest
     }
 
     [Fact]
-    public void A2_BannerLoadedShownAndHidden()
+    public void BannerLoadedShownAndHidden()
     {
         AdManager.loadBanner();
         Assert.Equal(1, Logged("AdMob banner shown"));
@@ -46,7 +46,7 @@ public class AdTests : GameTest
     }
 
     [Fact]
-    public void A3_ChartboostCachedAndShownAtMissionStart()
+    public void ChartboostCachedAndShownAtMissionStart()
     {
         AdManager.cacheChartBoost();
         Assert.Equal(1, Logged("Chartboost interstitial cached"));
@@ -67,7 +67,7 @@ public class AdTests : GameTest
     }
 
     [Fact]
-    public void A4_UpsightPlacementPassedOn()
+    public void UpsightPlacementPassedOn()
     {
         OpenMenu();
         AdManager.ShowPHContent(AdManager.PH_STOREOPEN);

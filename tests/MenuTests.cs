@@ -4,7 +4,7 @@ using Xunit;
 public class MenuTests : GameTest
 {
     [Fact]
-    public void M1_OpenMenu()
+    public void MenuShowsSavedProgressAndEnergy()
     {
         PreferenceManager.incrementPlayerCoins(25);
         PreferenceManager.setPlayerCash(300);
@@ -27,7 +27,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M2_PlayFirstLaunchThenLevelScreen()
+    public void PlayFirstLaunchThenLevelScreen()
     {
         PreferenceManager.setLevelUnlocked(2);
         OpenMenu();
@@ -46,7 +46,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M3_PickLevelAndStartIt()
+    public void PickLevelAndStartIt()
     {
         PreferenceManager.setFirstLaunch();
         PreferenceManager.setLevelUnlocked(3);
@@ -67,7 +67,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M3_WithoutEnergyTheEnergyPanelOpens()
+    public void WithoutEnergyTheEnergyPanelOpens()
     {
         OpenMenu();
         for (int i = 0; i < 10; i++)
@@ -79,7 +79,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M4_Store()
+    public void Store()
     {
         PreferenceManager.setitemBought(3);
         PreferenceManager.setItemEquipped(3);
@@ -101,7 +101,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M5_BackClosesOverlaysThenViewsThenQuits()
+    public void BackClosesOverlaysThenViewsThenQuits()
     {
         PreferenceManager.setFirstLaunch();
         MainMenu menu = OpenMenu();
@@ -127,7 +127,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M6_EnergyRefill()
+    public void EnergyRefill()
     {
         PreferenceManager.incrementPlayerCoins(15);
         OpenMenu();
@@ -171,7 +171,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M7_IAPScreenForCoinsOrCash()
+    public void IAPScreenForCoinsOrCash()
     {
         OpenMenu();
         Tap("MainMenu", "OnAdCoinsPressed");
@@ -189,7 +189,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M8_MoreGames()
+    public void MoreGames()
     {
         OpenMenu();
         Tap("MainMenu", "OnMoreGamePressed");
@@ -197,7 +197,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M9_LevelUpOffersRateUsAtLevelTwo()
+    public void LevelUpOffersRateUsAtLevelTwo()
     {
         PreferenceManager.setXP(150);
         OpenMenu();
@@ -219,7 +219,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void M10_PurchasesReachTheMenu()
+    public void PurchasesReachTheMenu()
     {
         using var server = new VerifyServer();
         OpenMenu();

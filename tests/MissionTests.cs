@@ -4,7 +4,7 @@ using Xunit;
 public class MissionTests : GameTest
 {
     [Fact]
-    public void G1_StartMission()
+    public void MissionSpawnsTheLevelsEnemiesAndPlayer()
     {
         PreferenceManager.NumberOfTimesGameIsPlayed = 1;
         StartMission(6);
@@ -32,7 +32,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G2_ContinueRunsTheCountdownToGameOver()
+    public void ContinueRunsTheCountdownToGameOver()
     {
         HudScript hud = StartMission(1);
         Tap("HUD", "onMissionContinuePressed");
@@ -47,7 +47,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G3_Pickups()
+    public void Pickups()
     {
         StartMission(1);
         Tap("HUD", "onMissionContinuePressed");
@@ -72,7 +72,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G4_PlayerHit()
+    public void PlayerHit()
     {
         HudScript hud = StartMission(1);
         Tap("HUD", "onMissionContinuePressed");
@@ -87,7 +87,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G5_GameOver()
+    public void GameOver()
     {
         HudScript hud = StartMission(6);
         Tap("HUD", "onMissionContinuePressed");
@@ -109,7 +109,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G6_LevelComplete()
+    public void LevelComplete()
     {
         PreferenceManager.setPlayerCash(100);
         PreferenceManager.setXP(90);
@@ -133,7 +133,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G7_PauseResumeAndPauseFromBack()
+    public void PauseResumeAndPauseFromBack()
     {
         StartMission(1);
         Tap("HUD", "onMissionContinuePressed");
@@ -153,7 +153,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G8_NextRetryAndMenuAfterAMission()
+    public void NextRetryAndMenuAfterAMission()
     {
         PreferenceManager.NumberOfTimesGameIsPlayed = 1;
         StartMission(2);
@@ -204,7 +204,7 @@ public class MissionTests : GameTest
     }
 
     [Fact]
-    public void G9_UpdateHudShowsLevelCoinsAndEnemiesLeft()
+    public void UpdateHudShowsLevelCoinsAndEnemiesLeft()
     {
         PreferenceManager.incrementPlayerCoins(7);
         HudScript hud = StartMission(6);

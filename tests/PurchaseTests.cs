@@ -7,7 +7,7 @@ public class PurchaseTests : GameTest
     static GooglePurchase Owned(string sku) { return new GooglePurchase { productId = sku, originalJson = sku, signature = "signature of " + sku }; }
 
     [Fact]
-    public void P1_BillingStartQueriesPricesAndVerifiesOwnedPurchases()
+    public void BillingStartQueriesPricesAndVerifiesOwnedPurchases()
     {
         using var server = new VerifyServer();
         GoogleIAB.skuDetails.Add(new GoogleSkuInfo { productId = InAppHandler.InAppID_Coins1, price = "$0.99" });
@@ -19,7 +19,7 @@ public class PurchaseTests : GameTest
     }
 
     [Fact]
-    public void P2_RefusedPurchaseIsACancel()
+    public void RefusedPurchaseIsACancel()
     {
         OpenMenu();
         bool canceled = false;
@@ -41,7 +41,7 @@ public class PurchaseTests : GameTest
     }
 
     [Fact]
-    public void P3_EachPackCreditedOnceAndConsumed()
+    public void EachPackCreditedOnceAndConsumed()
     {
         using var server = new VerifyServer();
         OpenMenu();
@@ -71,7 +71,7 @@ public class PurchaseTests : GameTest
     }
 
     [Fact]
-    public void P4_RestorePurchasesQueriesAgainAndCredits()
+    public void RestorePurchasesQueriesAgainAndCredits()
     {
         using var server = new VerifyServer();
         GoogleIAB.skuDetails.Add(new GoogleSkuInfo { productId = InAppHandler.InAppID_Cash2, price = "$1.99" });
