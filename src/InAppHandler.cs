@@ -269,92 +269,91 @@ public class InAppHandler : MonoBehaviour
 			}
 			else if(purchase.Equals(InAppID_Coins1))
 			{
-				// Each pack is consumed before crediting so it can be bought again. The amounts
-				// here repeat the Coins and Cash constants and must be changed together with them.
+				// Each pack is consumed before crediting so it can be bought again.
 				GoogleIAB.consumeProduct(InAppID_Coins1);
 				// Coin packs raise coins but are also reported through CashPurchased with the coin
 				// count.
-				PreferenceManager.incrementPlayerCoins(15);
-				CashPurchased(15);
+				PreferenceManager.incrementPlayerCoins(Coins1);
+				CashPurchased(Coins1);
 			}
 			else if(purchase.Equals(InAppID_Coins2))
 			{
 				GoogleIAB.consumeProduct(InAppID_Coins2);
-				PreferenceManager.incrementPlayerCoins(30);
-				CashPurchased(30);
+				PreferenceManager.incrementPlayerCoins(Coins2);
+				CashPurchased(Coins2);
 			}
 			else if(purchase.Equals(InAppID_Coins3))
 			{
 				GoogleIAB.consumeProduct(InAppID_Coins3);
-				PreferenceManager.incrementPlayerCoins(80);
-				CashPurchased(80);
+				PreferenceManager.incrementPlayerCoins(Coins3);
+				CashPurchased(Coins3);
 			}
 			else if(purchase.Equals(InAppID_Coins4))
 			{
 				GoogleIAB.consumeProduct(InAppID_Coins4);
-				PreferenceManager.incrementPlayerCoins(165);
-				CashPurchased(165);
+				PreferenceManager.incrementPlayerCoins(Coins4);
+				CashPurchased(Coins4);
 			}
 			else if(purchase.Equals(InAppID_Coins5))
 			{
 				GoogleIAB.consumeProduct(InAppID_Coins5);
-				PreferenceManager.incrementPlayerCoins(250);
-				CashPurchased(250);
+				PreferenceManager.incrementPlayerCoins(Coins5);
+				CashPurchased(Coins5);
 			}
 			else if(purchase.Equals(InAppID_Coins6))
 			{
 				GoogleIAB.consumeProduct(InAppID_Coins6);
-				PreferenceManager.incrementPlayerCoins(520);
-				CashPurchased(520);
+				PreferenceManager.incrementPlayerCoins(Coins6);
+				CashPurchased(Coins6);
 			}
 			else if(purchase.Equals(InAppID_Coins7))
 			{
 				GoogleIAB.consumeProduct(InAppID_Coins7);
-				PreferenceManager.incrementPlayerCoins(900);
-				CashPurchased(900);
+				PreferenceManager.incrementPlayerCoins(Coins7);
+				CashPurchased(Coins7);
 			}
 
 			else if(purchase.Equals(InAppID_Cash1))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash1);
-				PreferenceManager.incrementPlayerCash(3750);
-				CashPurchased(3750);
+				PreferenceManager.incrementPlayerCash(Cash1);
+				CashPurchased(Cash1);
 			}
 			else if(purchase.Equals(InAppID_Cash2))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash2);
-				PreferenceManager.incrementPlayerCash(7500);
-				CashPurchased(7500);
+				PreferenceManager.incrementPlayerCash(Cash2);
+				CashPurchased(Cash2);
 			}
 			else if(purchase.Equals(InAppID_Cash3))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash3);
-				PreferenceManager.incrementPlayerCash(20000);
-				CashPurchased(20000);
+				PreferenceManager.incrementPlayerCash(Cash3);
+				CashPurchased(Cash3);
 			}
 			else if(purchase.Equals(InAppID_Cash4))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash4);
-				PreferenceManager.incrementPlayerCash(41250);
-				CashPurchased(41250);
+				PreferenceManager.incrementPlayerCash(Cash4);
+				CashPurchased(Cash4);
 			}
 			else if(purchase.Equals(InAppID_Cash5))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash5);
-				PreferenceManager.incrementPlayerCash(62500);
-				CashPurchased(62500);
+				PreferenceManager.incrementPlayerCash(Cash5);
+				CashPurchased(Cash5);
 			}
 			else if(purchase.Equals(InAppID_Cash6))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash6);
-				PreferenceManager.incrementPlayerCash(130000);
-				CashPurchased(130000);
+				PreferenceManager.incrementPlayerCash(Cash6);
+				CashPurchased(Cash6);
 			}
 			else if(purchase.Equals(InAppID_Cash7))
 			{
 				GoogleIAB.consumeProduct(InAppID_Cash7);
-				PreferenceManager.incrementPlayerCash(225000);
-				CashPurchased(225000);
+				PreferenceManager.incrementPlayerCash(Cash7);
+				CashPurchased(Cash7);
 			}
 			
 		}
@@ -494,43 +493,43 @@ public class InAppHandler : MonoBehaviour
 			}
 			else if(productID.Equals(InAppID_Coins1))
 			{
-				CashPurchased(15);
+				CashPurchased(Coins1);
 			}
 			else if(productID.Equals(InAppID_Coins2))
 			{
-				CashPurchased(30);
+				CashPurchased(Coins2);
 			}
 
 			else if(productID.Equals(InAppID_Coins3))
 			{
-				CashPurchased(80);
+				CashPurchased(Coins3);
 			}
 
 			else if(productID.Equals(InAppID_Coins4))
 			{
-				CashPurchased(165);
+				CashPurchased(Coins4);
 			}
 
 			else if(productID.Equals(InAppID_Cash1))
 			{
 
-				CashPurchased(3750);
+				CashPurchased(Cash1);
 			}
 			else if(productID.Equals(InAppID_Cash2))
 			{
 
-				CashPurchased(7500);
+				CashPurchased(Cash2);
 			}
 			else if(productID.Equals(InAppID_Cash3))
 			{
 
-				CashPurchased(20000);
+				CashPurchased(Cash3);
 			}
 
 			else if(productID.Equals(InAppID_Cash4))
 			{
 
-				CashPurchased(41250);
+				CashPurchased(Cash4);
 			}
 
 		}
