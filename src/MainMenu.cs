@@ -115,10 +115,10 @@ public class MainMenu : MonoBehaviour {
         // 120 gives a scale of 0.25.
         int lvlNo = PreferenceManager.getXP_LEVEL(ref current, ref target);
         levelNumber.text = lvlNo.ToString();
-        levelBar.localScale = new Vector3((float)current / (float)target, 1, 1);
+        levelBar.localScale = new Vector3((float)current / target, 1, 1);
         InAppHandler.initialize();
         reloadCash();
-        AdManager.ShowPHContent("main_menu");
+        AdManager.ShowPHContent(AdManager.PH_MAINMENU);
     }
     void onStorePressed()
     {
@@ -126,7 +126,7 @@ public class MainMenu : MonoBehaviour {
         var item = PreferenceManager.getItemEquipped();
         // The scroll is set to the equipped item at 10% per slot, e.g. item 4 gives 0.3. An
         // unequipped item (0) is clamped to the top.
-        StoreScreen.gameObject.GetComponentInChildren<tk2dUIScrollableArea>().SetScrollPercentWithoutEvent((item-1==-1?0:item-1) * 0.1f);
+        StoreScreen.GetComponentInChildren<tk2dUIScrollableArea>().SetScrollPercentWithoutEvent((item==0?0:item-1) * 0.1f);
         LeanTween.rotateX(StoreButton, 90, 1);
         currentView = View.STORE;
         BackButton.MoveToPostion(0);
@@ -185,7 +185,7 @@ public class MainMenu : MonoBehaviour {
     }
     void OnMoreGamePressed()
     {
-        AdManager.ShowPHContent("more_games");
+        AdManager.ShowPHContent(AdManager.PH_MOREGAMES);
     }
     public void OnPlayButtonPressed()
     {
@@ -251,7 +251,7 @@ public class MainMenu : MonoBehaviour {
         {
             SetIgnoreInput(false);
         });
-        AdManager.ShowPHContent("iap_open");
+        AdManager.ShowPHContent(AdManager.PH_INAPPOPEN);
     }
     void OnAdCashPressed()
     {
@@ -264,7 +264,7 @@ public class MainMenu : MonoBehaviour {
             SetIgnoreInput(false);
             IAPScreen.SendMessage("onGetCash");
         });
-        AdManager.ShowPHContent("iap_open");
+        AdManager.ShowPHContent(AdManager.PH_INAPPOPEN);
     }
 
     public void OnBackButtonPressed()
@@ -314,10 +314,9 @@ public class MainMenu : MonoBehaviour {
     void OnEnergyPressed()
     {
         isEnergyView = true;
-        // The refill button is hidden once energy reaches 10. The full-energy text is set only at
-        // exactly 10.
-        energyFillButton.SetActive(EnergyManager.EnergyValue < 10);
-        if (EnergyManager.EnergyValue == 10)
+        // The refill button is hidden once energy is full, and only then is the full-energy text set.
+        energyFillButton.SetActive(EnergyManager.EnergyValue < EnergyManager.MaxEnergy);
+        if (EnergyManager.EnergyValue == EnergyManager.MaxEnergy)
             energyFillText.text = "YOUR ENERGY IS CURRENTLY FULL";
         Energy.MoveToPostion(0);
     }
