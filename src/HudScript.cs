@@ -71,14 +71,14 @@ public class HudScript : MonoBehaviour {
 	
 	public void onHealthPicked(int val)
 	{
-		HealthController temp =GameObject.FindGameObjectWithTag(Constants.TANK3D_TAG_PLAYER).GetComponent<HealthController>();
+		HealthController playerHealth =GameObject.FindGameObjectWithTag(Constants.TANK3D_TAG_PLAYER).GetComponent<HealthController>();
 		// A dead player is not healed, and health stops at TotalHealth.
-		if(temp.health!=0)
+		if(playerHealth.health!=0)
 		{
-			if(temp.health<temp.TotalHealth)
-				temp.health=Mathf.Min(temp.health+val,temp.TotalHealth);
+			if(playerHealth.health<playerHealth.TotalHealth)
+				playerHealth.health=Mathf.Min(playerHealth.health+val,playerHealth.TotalHealth);
 		}
-		updateHealthBar(temp.health/temp.TotalHealth);
+		updateHealthBar(playerHealth.health/playerHealth.TotalHealth);
 	}
 	
 	public void onTimePicked(int val)
@@ -86,7 +86,7 @@ public class HudScript : MonoBehaviour {
 		TimeToComplete_Timer += val;
 		// The bar drains its current fill over the new remaining seconds, so it reaches zero with
 		// the clock.
-		rate=i_timerBar/(TimeToComplete_Timer*1f);
+		rate=timerBarFill/TimeToComplete_Timer;
 	}
 	
 	public void onPlayerHit(float health,float MaxHealth)
@@ -105,8 +105,8 @@ public class HudScript : MonoBehaviour {
 		// Example: 75 shows as 01:15.
 		while(TimeToComplete_Timer>=0)
 		{
-			int mins=(TimeToComplete_Timer)/60;
-			int secs=(TimeToComplete_Timer)%60;
+			int mins=TimeToComplete_Timer/60;
+			int secs=TimeToComplete_Timer%60;
 			timerText.text = mins.ToString("00") + ":" + secs.ToString("00");
 			TimeToComplete_Timer--;
 			yield return new WaitForSeconds(1f);
@@ -118,17 +118,17 @@ public class HudScript : MonoBehaviour {
 
 	
 	float rate;
-	float i_timerBar;
+	float timerBarFill;
 	IEnumerator TimerProgress()
 	{
 		// The bar goes from 1 to 0 over timeToComplete seconds of scaled time; at 60 it loses
 		// about 0.0167 per second.
-		rate = 1f/(timeToComplete*1f);
-		i_timerBar = 1;
-		while(i_timerBar>0)
+		rate = 1f/timeToComplete;
+		timerBarFill = 1;
+		while(timerBarFill>0)
 		{
-			i_timerBar -= Time.deltaTime * rate;
-			TimerSprite.ClipRect = new Rect(0,0,i_timerBar,1);
+			timerBarFill -= Time.deltaTime * rate;
+			TimerSprite.ClipRect = new Rect(0,0,timerBarFill,1);
 			yield return 0;
 		}
 	}
@@ -254,7 +254,7 @@ public class HudScript : MonoBehaviour {
 		}
 		else
 		yield return new WaitForSeconds(2);
-		levelFailComplete.gameObject.SetActive(true);
+		levelFailComplete.SetActive(true);
 		GAManager.LogDesignEvent("Mission"+Constants.Selected_Level+":Fail");
 	}
 	
@@ -347,7 +347,7 @@ public class HudScript : MonoBehaviour {
 			ShowLevelUpScreen(PreferenceManager.getXP_LEVEL());
 			Constants.level=PreferenceManager.getXP_LEVEL();
 		}
-		levelFailComplete.gameObject.SetActive(true);
+		levelFailComplete.SetActive(true);
 	}
 
 	void resetTimeScale()
