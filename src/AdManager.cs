@@ -208,12 +208,11 @@ public class AdManager {
         {
             // This looks up the tagged object on every access. It throws if no object tagged
             // "UpsightManager" exists in the current scene.
-            return (UpsightAdmanager)GameObject.FindGameObjectWithTag("UpsightManager").GetComponent<UpsightAdmanager>();
+            return GameObject.FindGameObjectWithTag("UpsightManager").GetComponent<UpsightAdmanager>();
         }
     }
     /// <summary>
-    /// The tag is passed through unchanged. Callers use the PH_ constants' values, such as
-    /// "main_menu" and "iap_open".
+    /// The tag, one of the PH_ constants, is passed through unchanged.
     /// </summary>
     public static void ShowPHContent(string tag)
     {
@@ -320,8 +319,7 @@ public class AdManager {
         if (MoPubAndroidManager.INTERSTITIAL_AD_STATE == MoPubAndroidManager.INTERSTITIAL_STATES.READY)
         {
             MoPubAndroid.showInterstitalAd();
-            // SHOWING blocks new load requests until the state leaves SHOWING and READY is no
-            // longer set.
+            // Unlike REQUESTING and READY, SHOWING does not block the next load request.
             MoPubAndroidManager.INTERSTITIAL_AD_STATE = MoPubAndroidManager.INTERSTITIAL_STATES.SHOWING;
         }
         else

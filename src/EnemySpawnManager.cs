@@ -18,7 +18,7 @@ public class EnemySpawnManager : MonoBehaviour {
         // missing, def is null and the next line throws.
         def = Resources.Load("LevelDetails/Lvl" + Constants.Selected_Level, typeof(LevelSpawnDef)) as LevelSpawnDef;
         
-        HUDscript.setMissionDetailText(def.levelDescription.ToString());
+        HUDscript.setMissionDetailText(def.levelDescription);
         for (int i = 0; i < def.positions.Length; i++)
         {
             // prefabID indexes enemyPrefabs, so it must be below the array length.

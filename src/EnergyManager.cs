@@ -36,8 +36,7 @@ public static class EnergyManager
 
     public static void UseEnergy()
     {
-        int energy = EnergyValue;
-        PlayerPrefs.SetInt("Energy", energy - 1);
+        PlayerPrefs.SetInt("Energy", EnergyValue - 1);
     }
 
     public static void FillEnergy()
