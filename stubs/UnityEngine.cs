@@ -76,7 +76,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public bool activeSelf { get; internal set; } = true;
         public Transform transform { get; }
-        public GameObject gameObject { get { return this; } }
         internal readonly List<Component> components = new List<Component>();
         internal bool destroyed, kept;
 
